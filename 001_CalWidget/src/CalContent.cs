@@ -812,9 +812,9 @@ namespace CalWidget
         }
 
         /// <summary>
-        /// Draws one event relative to the current date. An end at exactly midnight is pulled back
-        /// one second so the event stays on its own day. Events starting outside the current day
-        /// are drawn as a one-minute mark at its start or end.
+        /// Draws one event in the days shown. An end at exactly midnight is pulled back
+        /// one second so the event stays on its own day. Events starting outside the days shown
+        /// are drawn as a one-minute mark at their start or end.
         /// </summary>
         private void drawTask(Graphics g, EventTask et)
         {
@@ -828,10 +828,10 @@ namespace CalWidget
                     dtEnd = dtEnd.AddMinutes(1);
                 }
             }
-            DateTime dtStartDay = new DateTime(this.Date.Year, Date.Month, Date.Day, 0, 0, 0);
-            DateTime dtEndDay = new DateTime(this.Date.Year, Date.Month, Date.Day, 23, 59, 0);
+            DateTime dtStartDay = new DateTime(firstDate.Year, firstDate.Month, firstDate.Day, 0, 0, 0);
+            DateTime dtEndDay = new DateTime(lastDate.Year, lastDate.Month, lastDate.Day, 23, 59, 0);
 
-            // Events outside the current day are drawn at its limits
+            // Events outside the days shown are drawn at their limits
             if (et.Start < dtStartDay)
             {
                 drawPartTask(g, et, dtStartDay, dtStartDay.AddMinutes(1), true, true);
