@@ -743,11 +743,14 @@ namespace FileOut
                         return false;
                     }
                     // The key is 1999-12-31 minus the current count, e.g. the third type (count 2)
-                    // gets 1999-12-29. Its minutes are planned on that date.
+                    // gets 1999-12-29, or the first free day before it when a type was deleted.
+                    // Its minutes are planned on that date.
                     int i = col_journees_type.Count;
                     
                     DateTime dt = new DateTime(1999, 12, 31, 0, 0, 0);
                     JT.idJour = dt.Subtract(new TimeSpan(i, 0, 0, 0));
+                    while (TrouverJournee(JT.idJour) != null)
+                        JT.idJour = JT.idJour.Subtract(new TimeSpan(1, 0, 0, 0));
                     col_journees_type.Add(JT);
                     return true;
                 }
