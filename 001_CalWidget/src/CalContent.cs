@@ -1646,8 +1646,22 @@ namespace CalWidget
             Repaint2();
         }
 
+        /// <summary>
+        /// Opens the editor over the selected event as drawn, in visible coordinates.
+        /// </summary>
         private void ChangeNameTask()
         {
+            foreach (RectangleViewed rv in dataViewed)
+            {
+                if (rv.et == Selected)
+                {
+                    textBox1.SetBounds(limitsH[rv.day] + 1, rv.y - scrollValue + 1, limitsH[rv.day + 1] - limitsH[rv.day] - 1, rv.y2 - rv.y - 1);
+                    textBox1.Text = Selected.calTask.Summary;
+                    textBox1.Visible = true;
+                    textBox1.Focus();
+                    return;
+                }
+            }
         }
         
         /// <summary>
@@ -2050,7 +2064,7 @@ namespace CalWidget
             if (Selected == null)
             {
                 lastMouse.type = 1;
-                InsertNewEvent("");
+                InsertNewEvent(labelNewEvent);
                 ChangeNameTask();
                 UpdateCalendar(true);
             }

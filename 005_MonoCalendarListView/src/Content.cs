@@ -36,6 +36,14 @@ namespace MonoCalendar.ListView
 
 			items = new System.Collections.ArrayList();
 
+			// In-place editor of the selected item's label, hidden until EditLabel.
+			textBox1 = new TextBox();
+			textBox1.Visible = false;
+			textBox1.KeyDown += new KeyEventHandler(TextBox1KeyDown);
+			textBox1.KeyPress += new KeyPressEventHandler(TextBox1KeyPress);
+			textBox1.Leave += new EventHandler(TextBox1Leave);
+			Controls.Add(textBox1);
+
 			imgcheck = GetResourceImage("unchecked.png");
 			imguncheck = GetResourceImage("unchecked.png");
 		}
@@ -400,6 +408,53 @@ namespace MonoCalendar.ListView
 			this.textBox1.Text = selected.Text;
 			this.textBox1.SelectAll();
 			this.textBox1.Focus();
+		}
+
+		/// <summary>
+		/// Commits the editor text to the selected item and tells the owner.
+		/// </summary>
+		private void IsChangeText()
+		{
+			if(textBox1.Visible)
+			{
+				selected.Text = textBox1.Text;
+				textBox1.Visible = false;
+				this.Repaint2();
+				if (OnAfterLabelEdit != null)
+				{
+					OnAfterLabelEdit(selected);
+				}
+			}
+		}
+		public event ItemHandler OnAfterLabelEdit;
+
+		private void TextBox1Leave(object sender, EventArgs e)
+		{
+			IsChangeText();
+		}
+
+		private void TextBox1KeyDown(object sender, KeyEventArgs e)
+		{
+			keyPressed = e.KeyCode;
+		}
+
+		/// <summary>
+		/// Enter keeps the text; Escape puts the item's text back before committing.
+		/// </summary>
+		private void TextBox1KeyPress(object sender, KeyPressEventArgs e)
+		{
+			switch(keyPressed)
+			{
+				case Keys.Escape:
+					textBox1.Text = selected.Text;
+					IsChangeText();
+					e.Handled = true;
+					break;
+				case Keys.Enter:
+					IsChangeText();
+					e.Handled = true;
+					break;
+			}
 		}
 
 		private Bitmap _offBmp = null;

@@ -25,6 +25,7 @@ namespace MonoCalendar.ListView
 			ResumeLayout(false);
 
 			this.Content1.OnSelectedChanged += new EventHandler(this.SelectedChanged);
+			this.Content1.OnAfterLabelEdit += new ItemHandler(this.AfterLabelEdit);
 			this.Content1.DoubleClick += new EventHandler(Content1_DoubleClick);
 			this.Content1.KeyDown += new KeyEventHandler(CCKeyDown);
 
@@ -115,7 +116,7 @@ namespace MonoCalendar.ListView
 
 		public void EditLabel()
 		{
-
+			Content1.EditLabel();
 		}
 
 		private void CheckedChanged(ListViewItem item)
