@@ -17,10 +17,13 @@ namespace CalWidget
 		public string JT_nom;
 		public string Tag;
 		public Color Couleur;
-		public Color ColorBorder;
-		public Color ColorBgUnselected;
-		public Color ColorBgSelectedLeft;
-		public Color ColorBgSelectedRight;
+		/// <summary>
+		/// An event made with no colours of its own is drawn in blue, its text readable.
+		/// </summary>
+		public Color ColorBorder=Color.FromArgb(0x00, 0x51, 0xD4);
+		public Color ColorBgUnselected=Color.FromArgb(0xC8, 0x8D, 0xB5, 0xF2);
+		public Color ColorBgSelectedLeft=Color.FromArgb(0x5A, 0x95, 0xF5);
+		public Color ColorBgSelectedRight=Color.FromArgb(0xB4, 0xCF, 0xFA);
 		public DateTime Identifiant;
 		/// <summary>
 		/// null for a single event.
