@@ -21,6 +21,15 @@ static class Aide
 	/// </summary>
 	public static string Fermer(Action appel)
 	{
+		return Repondre(appel, DialogResult.Cancel);
+	}
+
+	/// <summary>
+	/// Runs the call, answers each dialog it opens as a person's button would and returns the
+	/// captions of those dialogs.
+	/// </summary>
+	public static string Repondre(Action appel, DialogResult reponse)
+	{
 		string titres = "";
 		Timer t = new Timer();
 		t.Interval = 50;
@@ -30,7 +39,7 @@ static class Aide
 				if (f.Modal)
 				{
 					titres += f.Text + ";";
-					f.Close();
+					f.DialogResult = reponse;
 				}
 		};
 		t.Start();
