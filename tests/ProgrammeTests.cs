@@ -177,7 +177,6 @@ public class ProgrammeTests
 		Assert.Equal("Fichier", Menu(0).Text);
 		Assert.Equal("Journées types", liste.Title);
 		Assert.Equal("Répertoire", arbre.Nodes[0].Text);
-		Languages.cs_langue.ChangementLangue("Anglais");
 	}
 
 	[Fact]
