@@ -420,7 +420,7 @@ namespace MonoCalendar.ListView
 				selected.Text = textBox1.Text;
 				textBox1.Visible = false;
 				this.Repaint2();
-				if (OnAfterLabelEdit != null)
+				if(OnAfterLabelEdit != null)
 				{
 					OnAfterLabelEdit(selected);
 				}

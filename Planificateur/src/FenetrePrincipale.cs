@@ -26,7 +26,6 @@ namespace Planificateur
 		private MonthCalendar mois;
 		private ListView listeJT;
 		private TreeView arbre;
-		private MenuStrip menu;
 		/// <summary>
 		/// Each menu item with the key of its text.
 		/// </summary>
@@ -57,7 +56,7 @@ namespace Planificateur
 			gauche.Dock = DockStyle.Left;
 			gauche.Width = 220;
 			gauche.Controls.AddRange(new Control[] { arbre, listeJT, mois });
-			menu = new MenuStrip();
+			MenuStrip menu = new MenuStrip();
 			Controls.AddRange(new Control[] { calendrier, gauche, menu });
 			MainMenuStrip = menu;
 
@@ -130,7 +129,6 @@ namespace Planificateur
 				((ToolStripItem)item.Key).Text = cs_langue.GetString(item.Value.ToString());
 			foreach (string cle in new string[] { "NewEvent", "DateFormatShort", "DateFormatNormal", "DateFormatLong", "DateFormatLong2" })
 				calendrier.Translate(cle, cs_langue.GetString(cle));
-			calendrier.Rafraichir();
 		}
 
 		private void ChangerLangue(object sender, EventArgs e)
