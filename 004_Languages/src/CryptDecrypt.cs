@@ -17,35 +17,37 @@ namespace Languages
         // The function that encrypts the passed file
         public void EncryptFile(string sInputFilename, string sOutputFilename )
         {
-            FileStream fsInput = new FileStream(sInputFilename,
+            using (FileStream fsInput = new FileStream(sInputFilename,
             FileMode.Open,
-            FileAccess.Read);
-            FileStream fsEncrypted = new FileStream(sOutputFilename,FileMode.Create,FileAccess.Write);
+            FileAccess.Read))
+            using (FileStream fsEncrypted = new FileStream(sOutputFilename,FileMode.Create,FileAccess.Write))
+            {
                        
-            DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
+                DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
 
-            // A 64 bit key and IV is required for this provider.
-            // Set secret key For DES algorithm.
-            DES.Key = System.Text.Encoding.ASCII.GetBytes( sSecretKey );
-            // Set initialization vector.
-            DES.IV = System.Text.Encoding.ASCII.GetBytes( sSecretKey );
+                // A 64 bit key and IV is required for this provider.
+                // Set secret key For DES algorithm.
+                DES.Key = System.Text.Encoding.ASCII.GetBytes( sSecretKey );
+                // Set initialization vector.
+                DES.IV = System.Text.Encoding.ASCII.GetBytes( sSecretKey );
 
-            // Create a DES encryptor from this instance
-            ICryptoTransform desencrypt = DES.CreateEncryptor();
+                // Create a DES encryptor from this instance
+                ICryptoTransform desencrypt = DES.CreateEncryptor();
 
            
-            // Create Crypto Stream that transforms a file stream using DES encryption
-            CryptoStream cryptostream = new CryptoStream(fsEncrypted, desencrypt,CryptoStreamMode.Write);
+                // Create Crypto Stream that transforms a file stream using DES encryption
+                CryptoStream cryptostream = new CryptoStream(fsEncrypted, desencrypt,CryptoStreamMode.Write);
 
-            // Read the passed file and write the bytes to the crypto stream (that are transformed too)
-            Byte[] bytarrinput = new byte[fsInput.Length];
-            fsInput.Read(bytarrinput,0,bytarrinput.Length);
-            cryptostream.Write(bytarrinput, 0, bytarrinput.Length);
-            cryptostream.Close();
-            // Close the passed file
-            fsInput.Close();
-            // Close the output file
-            fsEncrypted.Close();
+                // Read the passed file and write the bytes to the crypto stream (that are transformed too)
+                Byte[] bytarrinput = new byte[fsInput.Length];
+                fsInput.Read(bytarrinput,0,bytarrinput.Length);
+                cryptostream.Write(bytarrinput, 0, bytarrinput.Length);
+                cryptostream.Close();
+                // Close the passed file
+                fsInput.Close();
+                // Close the output file
+                fsEncrypted.Close();
+            }
         }
 
         // Function that decrypts the passed file and returns the data in a string
@@ -71,8 +73,12 @@ namespace Languages
             // DES decryption transform on incoming bytes.
             CryptoStream cryptostreamDecr = new CryptoStream(fsread,desdecrypt,CryptoStreamMode.Read);
 
-            string  sContents = new StreamReader(cryptostreamDecr).ReadToEnd();
-            return sContents;
+            // Closing the reader closes the crypto stream and the file
+            using (StreamReader reader = new StreamReader(cryptostreamDecr))
+            {
+                string  sContents = reader.ReadToEnd();
+                return sContents;
+            }
         }
     }
 }

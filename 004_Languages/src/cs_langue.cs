@@ -129,8 +129,9 @@ namespace Languages
             //si au moins un fichier langue correspond à la demande
             if (liste_file.Count > 0)
             {
-                //on trier la liste, afin de choisir le fichier le plus récent
-                liste_file.Sort();
+                //on trie la liste selon le numéro de version, afin de choisir le fichier le plus récent
+                Regex version = new Regex("_([0-9]+)\\.csv");
+                liste_file.Sort((a, b) => int.Parse(version.Match(Path.GetFileName(a)).Groups[1].Value).CompareTo(int.Parse(version.Match(Path.GetFileName(b)).Groups[1].Value)));
 
                 string fichier_a_charger="";
                 //on prend le dernier fichier présent dans la liste
@@ -154,7 +155,8 @@ namespace Languages
         /// </param>
         private string addHash(string key, string name)
         {
-            strings.Add(key, name);
+            //une clé en double prend le dernier texte
+            strings[key] = name;
             return name;
         }
 
@@ -169,17 +171,20 @@ namespace Languages
                 //Fonction permettant d'ouvrir le fichier passé en paramètre
                 string line;
 
-                System.IO.StreamReader file = new System.IO.StreamReader(nameFile);
-                line = file.ReadLine();
-                //tant qu'on a pas atteint la fin du fichier
-                while (line != null)
+                using (System.IO.StreamReader file = new System.IO.StreamReader(nameFile))
                 {
-
-                    string[] stringrow = line.Split(';');
-                    //on stocke la chaine pour une clé de contenu
-
-                    addHash(stringrow[0], stringrow[1]);
                     line = file.ReadLine();
+                    //tant qu'on a pas atteint la fin du fichier
+                    while (line != null)
+                    {
+
+                        string[] stringrow = line.Split(';');
+                        //on stocke la chaine pour une clé de contenu, si la ligne en a une
+
+                        if (stringrow.Length > 1)
+                            addHash(stringrow[0], stringrow[1]);
+                        line = file.ReadLine();
+                    }
                 }
 
             }
