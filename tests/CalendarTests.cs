@@ -15,6 +15,8 @@ public class CalendarTests
 
 	public CalendarTests()
 	{
+		// No agenda left by another test, as at the program's start.
+		Calendar.cd = null;
 		cal = new Calendar();
 		cal.SetBounds(0, 0, 741, 521);
 		agenda = cal.NewCalData();
@@ -38,6 +40,24 @@ public class CalendarTests
 	}
 
 	[Fact]
+	public void UnAutreCalendrier_GardeSesJournees_EtNeChangePasCellesDuCalendrierActif()
+	{
+		CalData autre = new CalData();
+		CalTask ferie = new CalTask();
+		ferie.start = lundi;
+		autre.DataList.Add(ferie);
+		cal.CalendarData.Insert(0, autre);
+		cal.AjouterJournee(new ArrayList { lundi }, "Ouvré", Color.Red, new DateTime(1999, 12, 31));
+
+		new Calendar();
+		cal.AjouterJournee(new ArrayList { lundi }, "Férié", Color.Blue, new DateTime(1999, 12, 30));
+
+		Assert.Equal("Férié@14", Journees());
+		Assert.Contains(ferie, autre.DataList.Cast<CalTask>());
+		Assert.Equal(new object[] { autre, agenda }, cal.CalendarData.ToArray());
+	}
+
+	[Fact]
 	public void VueMois_UneCaseCliqueeOuToutesAvecCtrlA_PerdentLeurJourneeTypeParSuppr()
 	{
 		cal.AjouterJournee(new ArrayList { lundi, lundi.AddDays(1) }, "Ouvré", Color.Red, new DateTime(1999, 12, 31));
@@ -53,6 +73,31 @@ public class CalendarTests
 		Aide.Appeler(contenu, "OnKeyPress", new KeyPressEventArgs((char)1));
 		Aide.Appeler(contenu, "OnKeyDown", new KeyEventArgs(Keys.Delete));
 		Assert.Equal("", Journees());
+	}
+
+	[Fact]
+	public void UnDoubleClicSurLeTitreDeSemaine_MontreLeJourDeLaColonne()
+	{
+		cal.Style = CalendarStyle.Week;
+		cal.Date = lundi;
+		cal.DaysByWeek = 5;
+
+		Aide.Appeler(cal.Controls[2], "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, 700, 20, 0));
+
+		Assert.Equal(CalendarStyle.Day, cal.Style);
+		Assert.Equal(lundi.AddDays(4), cal.Date.Date);
+	}
+
+	[Fact]
+	public void LaVueSAfficheEnHeures12h_EtSurUneHauteurDeTitre()
+	{
+		cal.TimeFormat = 0;
+		Assert.Equal("1pm", new DateTime(2026, 12, 14, 13, 0, 0).ToString("htt"));
+
+		cal.Style = CalendarStyle.Month;
+		cal.Height = 16;
+		cal.Style = CalendarStyle.Day;
+		cal.Height = 41;
 	}
 
 	[Fact]

@@ -22,6 +22,8 @@ public class EditeursTests
 	[Fact]
 	public void Calendar_UnDoubleClicSurUneHeureVide_CreeUnEvenementEtEditeSonTexte()
 	{
+		// No agenda left by another test, as at the program's start.
+		Calendar.cd = null;
 		Calendar cal = new Calendar();
 		cal.SetBounds(0, 0, 600, 521);
 		CalData agenda = cal.NewCalData();
@@ -31,6 +33,9 @@ public class EditeursTests
 		cal.Translate("NewEvent", "Nouvel événement");
 		Control contenu = cal.Controls[1], editeur = contenu.Controls[0];
 
+		// On the hours' column, outside the grid: no hour for an event.
+		Aide.Clic(contenu, 10, 240, 2);
+		Assert.Empty(agenda.DataList);
 		Aide.Clic(contenu, 200, 240, 1);
 		Aide.Clic(contenu, 200, 240, 2);
 

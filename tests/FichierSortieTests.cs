@@ -18,6 +18,8 @@ public class FichierSortieTests
 		new cs_langue("");
 		new fichier_description_commandes();
 		new fichier_sortie();
+		// No agenda left by another test, as at the program's start.
+		Calendar.cd = null;
 		cal = new Calendar();
 		agenda = cal.NewCalData();
 		agenda.Selected = true;

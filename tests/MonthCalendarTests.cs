@@ -20,6 +20,8 @@ public class MonthCalendarTests
 		new cs_langue("");
 		new fichier_sortie();
 		fichier_sortie.EffacerFichier();
+		// No agenda left by another test, as at the program's start.
+		Calendar.cd = null;
 		cal = new Calendar();
 		cal.NewCalData().Selected = true;
 		mois = new MonthCalendar();

@@ -24,6 +24,8 @@ public class ProgrammeTests
 
 	private void Demarrer(params string[] args)
 	{
+		// No agenda left by another test, as at the program's start.
+		Calendar.cd = null;
 		fenetre = Program.Creer(args);
 		fenetre.Show();
 		calendrier = Trouver<Calendar>(fenetre);

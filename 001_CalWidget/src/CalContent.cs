@@ -432,6 +432,9 @@ namespace CalWidget
 
                     CalTask calTask = new CalTask();
                     calTask.start = getPosDateTime(mappedPoint.X, mappedPoint.Y);
+                    // hors de la grille, pas d'heure où poser l'action
+                    if (calTask.start == DateTime.MinValue)
+                        return;
                     // A new action starts one minute long; the user resizes it afterwards.
                     calTask.end = calTask.start.Add(new TimeSpan(0, 1, 0));
                     calTask.Summary = htTest["legende"].ToString();
@@ -453,16 +456,14 @@ namespace CalWidget
         }
 
         /// <summary>
-        /// Sets the day type of one date. Any task already found on that date in any calendar is
-        /// removed from cd first, so each date keeps one day type in cd.
+        /// Sets the day type of one date. The task already on that date in cd is removed first,
+        /// so each date keeps one day type in cd; other calendars keep theirs.
         /// </summary>
         public void Ajouter_JT(string nom, Color couleur, DateTime Id, DateTime date_jt, CalData cd)
         {
-            // on vérifie si l'action existe, auquel cas on supprime d'abord
+            // on vérifie si l'action existe dans cd, auquel cas on supprime d'abord
             CalTask emt = new CalTask();
-            emt = Quelle_JT(date_jt);
-            // Quelle_JT searches all calendars, but the removal here applies only to cd. A match
-            // in another calendar stays in place.
+            emt = Quelle_JT(date_jt, cd);
             if (emt != null)
                 cd.DataList.Remove(emt);
 
@@ -950,6 +951,8 @@ namespace CalWidget
                         if (Selection.Contains(et.Start))
                             PaintText(g, font1, sb1, et.calTask.Summary, limitsH[col] + 5, y1, limitsH[col + 1] - limitsH[col] - 5, 11);
             }
+            font1.Dispose();
+            sbWhite.Dispose();
         }
 
         private void PaintTasksMonth(Graphics g)
@@ -1044,6 +1047,7 @@ namespace CalWidget
 	                int Ymax = Ymin + limitsV[row + 1] - limitsV[row] - 1;
 	                SolidBrush sb = new SolidBrush(Color.FromArgb(200, ct.Couleur.R, ct.Couleur.G, ct.Couleur.B));
 	                g.FillRectangle(sb, Xmin, Ymin, limitsH[col + 1] - limitsH[col] - 1, limitsV[row + 1] - limitsV[row] - 1);
+	                sb.Dispose();
 	
 //	                dessiner les 4 coins plus foncés
 	                System.Drawing.Imaging.ImageAttributes att = new System.Drawing.Imaging.ImageAttributes();
@@ -1057,6 +1061,7 @@ namespace CalWidget
 	                g.DrawImage(bordig, rc, 0, 0, bordig.Width, bordig.Height, GraphicsUnit.Pixel, att);
 	                rc = new Rectangle(Xmax-bordid.Width, Ymax-bordid.Height, bordid.Width, bordid.Height);
 	                g.DrawImage(bordid, rc, 0, 0, bordid.Width, bordid.Height, GraphicsUnit.Pixel, att);
+	                att.Dispose();
                 }
                 
                 // on crée une cellule référencée dans un ArrayList
@@ -1089,6 +1094,7 @@ namespace CalWidget
                     g.DrawString(strJour, font1, sbWhite, limitsH[col + 1] - 3, limitsV[row] + 3, drawFormat);
                     g.DrawString(strJour, font1, sb1, limitsH[col + 1] - 4, limitsV[row] + 2, drawFormat);
                 }
+                sbWhite.Dispose();
 
 
                 col++;
@@ -1110,6 +1116,8 @@ namespace CalWidget
                 dt = dt.AddDays(1);
             }
             font1.Dispose();
+            fontb.Dispose();
+            drawFormat.Dispose();
 
 
             PaintTasksMonth(g);
@@ -1156,6 +1164,18 @@ namespace CalWidget
                     }
             }
             // on a pas trouvé de JT à cette adresse
+            return null;
+        }
+        /// <summary>
+        /// The task of cd that starts on dt's calendar day, or null.
+        /// </summary>
+        private CalTask Quelle_JT(DateTime dt, CalData cd)
+        {
+            foreach (CalTask ct1 in cd.DataList)
+            {
+                if (ct1.start.Date == dt.Date)
+                    return ct1;
+            }
             return null;
         }
         private CalTask QuelleAction(DateTime dt)
@@ -1293,10 +1313,13 @@ namespace CalWidget
                 timeFormat = value;
                 if (timeFormat == 0)
                 {
-                    // Changes the AM/PM designators on the current culture's format info.
-                    System.Globalization.DateTimeFormatInfo info = System.Globalization.DateTimeFormatInfo.CurrentInfo;
+                    // Changes the AM/PM designators on a writable copy of the current culture,
+                    // which then becomes the current one.
+                    System.Globalization.CultureInfo culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
+                    System.Globalization.DateTimeFormatInfo info = culture.DateTimeFormat;
                     info.AMDesignator = "am";
                     info.PMDesignator = "pm";
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                     timeFormatText = "h:mmtt";
                     timeFormatTextLeft = "htt";
                 }
@@ -1905,6 +1928,8 @@ namespace CalWidget
         }
         private void MouseUpMonth(System.Windows.Forms.MouseEventArgs e)
         {
+            if (_offBmpBuffer != null)
+                _offBmpBuffer.Dispose();
              _offBmpBuffer=null;
             if (lastMouse!=null) {
                 Cellule cel=new Cellule();
@@ -2023,7 +2048,7 @@ namespace CalWidget
                         Cursor = Cursors.Default;
                         break;
                     case 1:
-                        Cursor = Cursors.SizeAll;
+                        Cursor = Cursors.SizeNS;
                         break;
                     case 2:
                         Cursor = Cursors.SizeAll;
@@ -2035,6 +2060,8 @@ namespace CalWidget
         private void MouseUpWeek(System.Windows.Forms.MouseEventArgs e)
         {
             movingEvent = false;
+            if (_offBmpBuffer != null)
+                _offBmpBuffer.Dispose();
              _offBmpBuffer=null;
 
             if (lastMouse != null)
@@ -2063,6 +2090,9 @@ namespace CalWidget
             
             if (Selected == null)
             {
+                // un double clic hors de la grille n'a pas d'heure où créer l'événement
+                if (lastMouse == null)
+                    return;
                 lastMouse.type = 1;
                 InsertNewEvent(labelNewEvent);
                 ChangeNameTask();
@@ -2232,7 +2262,7 @@ namespace CalWidget
             foreach (DateTime dt in Selection)
             {
                 CalTask ct = new CalTask();
-                ct = Quelle_JT(dt);
+                ct = Quelle_JT(dt, cd_memo);
                 if (ct != null)
                     cd_memo.DataList.Remove(ct);
             }

@@ -83,7 +83,7 @@ namespace CalWidget
 							cc.Style=CalendarStyle.Day;
 							this.UpdateCalendar(true);
 							OnStyleChanged();
-							
+							break;
 						}
 					}
 				}
@@ -256,6 +256,7 @@ namespace CalWidget
 				i++;
 			}
 			fc.Dispose();
+			format2.Dispose();
 		}
 		
 		private void PaintStyleWeek(Graphics g)
@@ -307,6 +308,7 @@ namespace CalWidget
 			this.sb1.Color = Color.FromArgb(255, 0, 0, 0);
 			g.DrawString(CultureInfo.CurrentCulture.TextInfo.ToTitleCase(cc.Date.ToString("MMMM yyyy")), fc, this.sb1, ClientRectangle.Width / 2, (16 - fc.Height) / 2, format2);
 			fc.Dispose();
+			format2.Dispose();
 		}
 		
 		public void UpdateCalendar(bool forceUpdate)

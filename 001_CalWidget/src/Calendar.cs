@@ -11,8 +11,7 @@ namespace CalWidget
 	public class Calendar : Control
 	{
 		/// <summary>
-		/// Static, so every Calendar instance shares one list, and each new Calendar replaces it
-		/// with an empty list for all of them.
+		/// Static, so every Calendar instance shares one list; the first Calendar creates it.
 		/// </summary>
 		public static ArrayList cd;
 		private VScrollBar vScrollBar1;
@@ -34,7 +33,7 @@ namespace CalWidget
 		/// </summary>
 		public Calendar()
 		{			
-			cd = new ArrayList();
+			if (cd == null) cd = new ArrayList();
 			vScrollBar1 = new VScrollBar();
 			vScrollBar1.ValueChanged += new EventHandler(this.VScrollBar1ValueChanged);
 			this.Controls.Add(vScrollBar1);
@@ -354,7 +353,7 @@ namespace CalWidget
 				if(vScrollBar1.Height<1)vScrollBar1.Height=1;
 				cc.SetBounds(0, ct.Height, ClientRectangle.Width - vScrollBar1.Width, vScrollBar1.Height);
 			}
-			else cc.SetBounds(0, ct.Height, ClientRectangle.Width, ClientRectangle.Height - ct.Height);
+			else cc.SetBounds(0, ct.Height, ClientRectangle.Width, Math.Max(1, ClientRectangle.Height - ct.Height));
 
 			// In month view the content height equals ScrollMax. Otherwise the full day is
 			// stretched so that hoursViewed fits the height: with a height of 400 and 8 hours,
