@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using CalWidget;
 using FileDescCommandes;
@@ -60,6 +61,19 @@ public class FichierSortieTests
 		Assert.Equal("0101", action.Nom);
 		Assert.Equal("Output:0001", action.Summary);
 		Assert.Equal("CMD0301", fichier_sortie.TrouverAction("0101").commande);
+	}
+
+	[Fact]
+	public void Enregistrer_UneActionSansValeur_LaisseLeFichierEntier()
+	{
+		string chemin = Aide.ProjetVide("Automate");
+		Charger(chemin);
+		fichier_sortie.AjouterAction("CMD0201", "", "", "Start");
+
+		Assert.Throws<FormatException>(() => fichier_sortie.EnregistrerProjet(false));
+
+		Assert.Equal(75264, new FileInfo(chemin).Length);
+		File.Open(chemin, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 	}
 
 	[Fact]

@@ -214,8 +214,7 @@ namespace FileOut
 			_nom="";
             _path = "";
             _modifie = false;
-            ChargerFichier(PathNameFile);
-			return true;
+            return ChargerFichier(PathNameFile);
 
 		}
 
@@ -315,16 +314,6 @@ namespace FileOut
                     }
                         
                 }
-            }
-            try
-            {
-                fichierBinaire = new FileStream(_path, FileMode.Create);
-                ecriturefichierBinaire = new BinaryWriter(fichierBinaire);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(ex.Message);   
-                return false;
             }
             //Ce fichier est composé de plusieurs parties :
             // HEADER de 2048 octets
@@ -469,6 +458,18 @@ namespace FileOut
             {
                 tbWrite[b] = header[b];
             } 
+            // The file is created only now, so a fault while the buffer is assembled leaves the
+            // previous file whole.
+            try
+            {
+                fichierBinaire = new FileStream(_path, FileMode.Create);
+                ecriturefichierBinaire = new BinaryWriter(fichierBinaire);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);   
+                return false;
+            }
             ecriturefichierBinaire.Write(tbWrite);
             ecriturefichierBinaire.Close();
             fichierBinaire.Close();
@@ -1093,9 +1094,8 @@ namespace FileOut
                 int valJour = ConvertByteToInt(lecturefichierBinaire.ReadBytes(2));
                 if (valJour != 0xffff && valJour !=-1) // on récupère le jour correspondant.
                 {
-                    // The end is 24h59m59s after the start, which is past midnight of the next
-                    // day.
-                    DateTime date_fin = jourCourant.Add(new TimeSpan(24, 59, 59));
+                    // The end is 23h59m59s after the start, the last second of the same day.
+                    DateTime date_fin = jourCourant.Add(new TimeSpan(23, 59, 59));
                     journee_type jt = new journee_type();
                     jt = TrouverJourneeParId(valJour);
                     if (jt != null)
