@@ -78,6 +78,20 @@ public class MonthCalendarTests
 	}
 
 	[Fact]
+	public void SansDateDonnee_MontreLeMoisDAujourdhui_EtLeBoutonPrecedentRecule()
+	{
+		mois = new MonthCalendar();
+		mois.SetBounds(0, 0, 210, 400);
+		mois.FirstDayOfWeek = 1;
+		DateTime precedent = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
+
+		Aide.Clic(mois.Controls[2], 5, 5, 1);
+		Aide.Clic(mois, Case(precedent).X, Case(precedent).Y, 1);
+
+		Assert.Equal(precedent, mois.Date);
+	}
+
+	[Fact]
 	public void LesBoutons_ChangentDeMoisEtRamenentAujourdhui()
 	{
 		Control plus = mois.Controls[0], aujourdhui = mois.Controls[1], moins = mois.Controls[2];

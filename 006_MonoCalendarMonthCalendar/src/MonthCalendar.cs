@@ -88,6 +88,19 @@ namespace MonoCalendar.MonthCalendar
             Paint += new PaintEventHandler(MonthCalendarPaint);
 
             date = DateTime.Now;
+            // The months shown start at date's month until the host sets Date.
+            firstDate = new DateTime(date.Year, date.Month, 1);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (_offBmp != null) _offBmp.Dispose();
+                pen1.Dispose();
+                sb1.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         #region Utils
@@ -490,6 +503,7 @@ namespace MonoCalendar.MonthCalendar
                     PaintBG(g, y2, i, i, unJT.couleur);
                     SolidBrush sbWhite = new SolidBrush(Color.White);
                     g.DrawString(d.Day.ToString(), font, sbWhite, limits[i] + 7, y2, sf);
+                    sbWhite.Dispose();
                 }
                 else
                 {
@@ -512,6 +526,7 @@ namespace MonoCalendar.MonthCalendar
                 }
             }
             font.Dispose();
+            sf.Dispose();
             // Block height is the last row's top plus 26, measured from y. The caller adds it to
             // reach the next month's top.
             return (y2 + 26 - y);
@@ -805,6 +820,16 @@ namespace MonoCalendar.MonthCalendar
             InitializeComponent();
             Resize += new EventHandler(ButtonResize);
             Paint += new PaintEventHandler(ButtonPaint);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (_offBmp != null) _offBmp.Dispose();
+                pen1.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()
