@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using FileDescCommandes;
 using Languages;
 using Xunit;
@@ -44,6 +46,22 @@ public class FichierDescriptionTests
 		Assert.Equal("Start", fichier_description_commandes.RecupInfosAction("0021")["legende"]);
 		Assert.Equal(Color.FromArgb(0xFF, 0xE6, 0x17, 0x17), fichier_description_commandes.GetCouleursType("0201").colorBorder);
 		Assert.Equal(Color.FromArgb(0xFF, 0xF5, 0x76, 0x00), fichier_description_commandes.GetCouleursType("0022").colorBorder);
+	}
+
+	[Fact]
+	public void UneCopieDuFichierDuMateriel_NEstPasUnAutreMateriel()
+	{
+		string fichier = Path.Combine(Application.StartupPath, "Devices", "Automate_1.lib");
+		File.Copy(fichier, fichier + ".bak");
+		try
+		{
+			new fichier_description_commandes();
+			Assert.Equal(new[] { "Automate" }, fichier_description_commandes.GetMateriels());
+		}
+		finally
+		{
+			File.Delete(fichier + ".bak");
+		}
 	}
 
 	[Fact]

@@ -215,16 +215,16 @@ namespace FileDescCommandes
 			materiels.Clear();
 	
 			// les fichiers de description du M250T sont de la forme : nom_symbole_xxxx.lib
-			Regex rx = new Regex(@"([a-zA-Z0-9_-]+_[0-9]+\.lib)");
+			Regex rx = new Regex(@"^([a-zA-Z0-9_-]+_[0-9]+\.lib)$");
 			Regex splitLib = new Regex(@"[_.]");
 			// M250T
 			string répertoireDesLibs = Application.StartupPath + @"\Devices";
 			string nomFichier;
 			string[] splittedS;
-			// Only files whose name ends in an underscore, digits and ".lib" are kept. The device
-			// name is the text before the first "_" or ".", so "abc_def_12.lib" is listed as
-			// "abc". SortedList.Add throws on a duplicate key, so two files that share this first
-			// part cannot both be loaded.
+			// Only files whose whole name is a name, an underscore, digits and ".lib" are kept, so a
+			// copy such as "abc_12.lib.bak" is not. The device name is the text before the first
+			// "_" or ".", so "abc_def_12.lib" is listed as "abc". SortedList.Add throws on a
+			// duplicate key, so two files that share this first part cannot both be loaded.
 			foreach (string f in Directory.GetFiles(répertoireDesLibs))
 			{
 				nomFichier = Path.GetFileName(f);
@@ -263,8 +263,8 @@ namespace FileDescCommandes
 			// A missing or unknown device yields an empty path here, and the method returns false
 			// without changing any loaded list.
 			if (!File.Exists(nomFichier)) return false;
-			// Lecture du fichier
-			FileStream f = new FileStream(nomFichier, FileMode.Open, FileAccess.Read);
+			// Lecture du fichier, entier, pour qu'il ne reste pas ouvert si une ligne est fausse
+			MemoryStream f = new MemoryStream(File.ReadAllBytes(nomFichier));
 			// Structure de lecture
 			StreamReader monStream = new StreamReader(f);
 
@@ -447,6 +447,9 @@ namespace FileDescCommandes
 								break;
 							}
 						}
+						// le premier intervalle qui contient le code l'emporte
+						if (infoAction.Count != 0)
+							break;
 					}
 				}
 				if ((commandes_type_4 != null) && (infoAction.Count == 0))
@@ -462,6 +465,9 @@ namespace FileDescCommandes
 								break;
 							}
 						}
+						// le premier intervalle qui contient le code l'emporte
+						if (infoAction.Count != 0)
+							break;
 					}
 				}
 			}

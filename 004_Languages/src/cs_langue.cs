@@ -104,7 +104,7 @@ namespace Languages
         private void RecuperationFichiers(string langue)
         {
             //regex permettant de comparer les noms de fichier;
-            Regex reg = new Regex("([a-zA-Z_-]+_[0-9]+\\.csv)");
+            Regex reg = new Regex("^([a-zA-Z_-]+_[0-9]+\\.csv)$");
             Regex decoupe = new Regex("[_.]");
             List<string> liste_file = new List<string>();
             //Récupération des fichiers de langues
@@ -199,7 +199,7 @@ namespace Languages
         public static List<string> GetLanguesDispo()
         {
             //regex permettant de comparer les noms de fichier;
-            Regex reg = new Regex("([a-zA-Z_-]+_[0-9]+\\.csv)");
+            Regex reg = new Regex("^([a-zA-Z_-]+_[0-9]+\\.csv)$");
             Regex decoupe = new Regex("[_.]");
             List<string> liste_langues = new List<string>();
             //Récupération des fichiers de langues
