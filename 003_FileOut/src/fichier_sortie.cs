@@ -968,8 +968,8 @@ namespace FileOut
         private static bool ChargerFichier(string PathNameFile)
         {
             string filename = Path.GetFileName(PathNameFile);
-            //On ouvre le fichier en binaire...
-            FileStream fichierBinaire = new FileStream(PathNameFile, FileMode.Open, FileAccess.Read);
+            //On lit le fichier entier en binaire, pour qu'il ne reste pas ouvert si la lecture échoue...
+            MemoryStream fichierBinaire = new MemoryStream(File.ReadAllBytes(PathNameFile));
             BinaryReader lecturefichierBinaire = new BinaryReader(fichierBinaire);
 
 
