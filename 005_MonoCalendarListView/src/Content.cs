@@ -44,7 +44,7 @@ namespace MonoCalendar.ListView
 			textBox1.Leave += new EventHandler(TextBox1Leave);
 			Controls.Add(textBox1);
 
-			imgcheck = GetResourceImage("unchecked.png");
+			imgcheck = GetResourceImage("checked.png");
 			imguncheck = GetResourceImage("unchecked.png");
 		}
 
@@ -334,6 +334,8 @@ namespace MonoCalendar.ListView
 				}
 				i++;
 			}
+			// heightList served as each row's top: back to the whole list's height
+			this.heightList = this.items.Count * this.heightItem;
 		}
 
 		/// <summary>
@@ -358,6 +360,8 @@ namespace MonoCalendar.ListView
 				}
 				i++;
 			}
+			// heightList served as each row's top: back to the whole list's height
+			this.heightList = this.items.Count * this.heightItem;
 		}
 
 		/// <summary>

@@ -168,9 +168,8 @@ namespace MonoCalendar.ListView
 			{
 				if(Content1.Selected != value)
 				{
-					// Content1 raises its own change event, which this control relays, and then
-					// the event is raised a second time here.
-					Content1.Selected = value;
+					// Content1 changes silently, so the event is raised once, here.
+					Content1.SelectItem(value);
 					this.UpdateList();
 					this.SelectedChanged(this, null);
 				}
