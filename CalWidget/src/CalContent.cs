@@ -277,7 +277,7 @@ namespace CalWidget
                 
                 // Copies the cached background instead of painting the grid again for every mouse
                 // move.
-                _offBmp=(Bitmap)(_offBmpBuffer.Clone(new Rectangle (0,0,_offBmpBuffer.Width, _offBmpBuffer.Height), _offBmpBuffer.PixelFormat));
+                _offBmp=_offBmpBuffer.Clone(new Rectangle (0,0,_offBmpBuffer.Width, _offBmpBuffer.Height), _offBmpBuffer.PixelFormat);
 
                 return Graphics.FromImage(_offBmp);
                 }
@@ -305,7 +305,7 @@ namespace CalWidget
             // The first frame of a drag caches the background. Alpha transparency applies from the
             // next frame on, once _offBmpBuffer is set.
             if (movingEvent)
-                _offBmpBuffer= (Bitmap)(_offBmp.Clone(new Rectangle (0,0,_offBmp.Width, _offBmp.Height), _offBmp.PixelFormat));
+                _offBmpBuffer= _offBmp.Clone(new Rectangle (0,0,_offBmp.Width, _offBmp.Height), _offBmp.PixelFormat);
             return g;
         }
 
@@ -343,10 +343,7 @@ namespace CalWidget
             // so we don't need PaintEventArgs
             
 
-            IntPtr ptr ; 
- 
-            ptr = this.Handle ; 
-            Graphics g = Graphics.FromHwnd(ptr);
+            Graphics g = Graphics.FromHwnd(this.Handle);
             g.DrawImage(_offBmp, 0, -scrollValue);
             g.Dispose();
         }
@@ -378,12 +375,10 @@ namespace CalWidget
                 {
                     // on peut faire le drag d'un jour type vers le calendrier
                     // on accepte tout sur une case vide
-                    Hashtable htTest = new Hashtable();
-                    htTest = (Hashtable)e.Data.GetData(typeof(Hashtable));
+                    Hashtable htTest = (Hashtable)e.Data.GetData(typeof(Hashtable));
 
                     // on détermine la cellule où on fait l'insertion
-                    Cellule cel = new Cellule();
-                    cel = QuelleCellule(mappedPoint.X, mappedPoint.Y);
+                    Cellule cel = QuelleCellule(mappedPoint.X, mappedPoint.Y);
                     if (cel == null)
                         return;
 
@@ -423,8 +418,7 @@ namespace CalWidget
                 if (e.Data.GetDataPresent(typeof(Hashtable)))
                 {
                     // on enregistre la nouvelle action dans le CalData
-                    Hashtable htTest = new Hashtable();
-                    htTest = (Hashtable)e.Data.GetData(typeof(Hashtable));
+                    Hashtable htTest = (Hashtable)e.Data.GetData(typeof(Hashtable));
 
                     // uniquement les action, pas les journées type (couleur)
                     if (htTest["couleur"] != null)
@@ -462,8 +456,7 @@ namespace CalWidget
         public void Ajouter_JT(string nom, Color couleur, DateTime Id, DateTime date_jt, CalData cd)
         {
             // on vérifie si l'action existe dans cd, auquel cas on supprime d'abord
-            CalTask emt = new CalTask();
-            emt = Quelle_JT(date_jt, cd);
+            CalTask emt = Quelle_JT(date_jt, cd);
             if (emt != null)
                 cd.DataList.Remove(emt);
 
@@ -777,7 +770,6 @@ namespace CalWidget
             g.DrawLine(pen1, limitsH[i + 1] - 1, y1 + 4, limitsH[i + 1] - 1, y1 + 5);
 
             sb1.Color = BorderColor;
-            StringFormat drawFormat = new StringFormat();
             Font font1 = new Font("Tahoma", 8, FontStyle.Bold);
             string s = et.Start.ToString(timeFormatText) + " : " + et.calTask.Summary;
             if (et.calTask.Commentaire != "" && et.calTask.Commentaire != null)
@@ -1036,8 +1028,7 @@ namespace CalWidget
                 }
 	            
                 // inscrire la journée type de l'égéance dt
-                CalTask ct = new CalTask();
-                ct = Quelle_JT(dt);
+                CalTask ct = Quelle_JT(dt);
                 if(ct!=null)
                 {
 // background de toute la cellule de la couleur du jour type
@@ -1396,9 +1387,8 @@ namespace CalWidget
                     }
 
                     dt2 = dt1.AddDays(daysByWeek - 1);
-                    DateTime dt3 = dt2.AddDays(1);
                     // add the >= 23:59:59
-                    dt2 = dt3.AddSeconds(-1);
+                    dt2 = dt2.AddDays(1).AddSeconds(-1);
                     break;
                 case CalendarStyle.Month:
                     {
@@ -1572,7 +1562,7 @@ namespace CalWidget
 
             // Maps y to minutes of the day. For example, y = 480 with ScrollMax 960 gives 720,
             // which is 12:00.
-            int min = (int)Math.Round(y * 1440/scrollMax / 1);
+            int min = (int)Math.Round(y * 1440/scrollMax);
             // min/60 = hs
             // min%60 = min
 
@@ -1791,8 +1781,7 @@ namespace CalWidget
         {
             if (e.Button != MouseButtons.Left)
                 return;
-            Cellule cel = new Cellule();
-            cel = QuelleCellule(e.X, e.Y);
+            Cellule cel = QuelleCellule(e.X, e.Y);
             if (cel == null)
                 return;
             lastMouse = new OperationMouseMove();
@@ -1805,8 +1794,7 @@ namespace CalWidget
             }
             Selection.Add(cel.date_cel);
             
-            DateTime dtDebutReference = new DateTime(2000, 1, 1, 0, 0, 0);
-            if (lastMouse.mouse < dtDebutReference)
+            if (lastMouse.mouse < date_debut)
             {
                 lastMouse = null;
                 return;
@@ -1857,8 +1845,8 @@ namespace CalWidget
 
         private void SelectionPeriode(DateTime dt1, DateTime dt2)
         {
-            DateTime dtdeb = new DateTime();
-            DateTime dtfin = new DateTime();
+            DateTime dtdeb;
+            DateTime dtfin;
             if (dt1 < dt2)
             {
                 dtdeb = dt1;
@@ -1883,14 +1871,12 @@ namespace CalWidget
                 // on détermine si on clique sur une date
 
                 // en premier, on fait la reconnaissance de la cellule à l'intérieure de laquelle on clique
-                Cellule cel = new Cellule();
-                cel = QuelleCellule(e.X, e.Y);
+                Cellule cel = QuelleCellule(e.X, e.Y);
                 if (cel == null)
                     return;
 
                 // maintenant, on vérifie s'il y a une journée type à cette date
-                CalTask ct = new CalTask();
-                ct = Quelle_JT(cel.date_cel);
+                CalTask ct = Quelle_JT(cel.date_cel);
                 if (ct != null)
                 {
 	                strCurrentJT = ct.JT_nom;
@@ -1907,8 +1893,7 @@ namespace CalWidget
                 if (e.Button != MouseButtons.Left)
                     return;
 
-                Cellule cel = new Cellule();
-                cel = QuelleCellule(e.X, e.Y);
+                Cellule cel = QuelleCellule(e.X, e.Y);
                 if (cel == null)
                     return;
                 DateTime newdt = cel.date_cel;
@@ -1932,8 +1917,7 @@ namespace CalWidget
                 _offBmpBuffer.Dispose();
              _offBmpBuffer=null;
             if (lastMouse!=null) {
-                Cellule cel=new Cellule();
-           	    cel=QuelleCellule(e.X, e.Y);
+                Cellule cel = QuelleCellule(e.X, e.Y);
                 
                 if(cel==null)
                     return;
@@ -2014,15 +1998,10 @@ namespace CalWidget
                         }
                     }
                 }
-                else
-                {
-                    DateTime time = getPosDateTime(e.X, Y);
-                }
             }
             else
             {
-                int i = e.Y + scrollValue;
-                DateTime dt = getPosDateTime(e.X, i);
+                DateTime dt = getPosDateTime(e.X, Y);
                 heure_souris = dt.Hour.ToString()+":"+dt.Minute.ToString("D2");
                 OnHeureSouris();
                 int j = dataViewed.Count;
@@ -2261,8 +2240,7 @@ namespace CalWidget
             // Removes the day type of each selected date, but only from the active calendar.
             foreach (DateTime dt in Selection)
             {
-                CalTask ct = new CalTask();
-                ct = Quelle_JT(dt, cd_memo);
+                CalTask ct = Quelle_JT(dt, cd_memo);
                 if (ct != null)
                     cd_memo.DataList.Remove(ct);
             }

@@ -62,7 +62,6 @@ namespace CalWidget
 
 			daysByWeek = 7;
 
-			DateTimeFormatInfo dfi = new DateTimeFormatInfo();
 			firstDayOfWeek = 1;
 			style = CalendarStyle.Week;
 		}
@@ -138,12 +137,12 @@ namespace CalWidget
 		/// </summary>
 		private void DrawFillVGradient(Graphics g_, Rectangle rect1, Color color1, Color color2)
 		{
-			int m, n, o;
+			int r1, g1, b1;
 			for (int i=0;i<rect1.Height;i++) {
-				m = color2.R + (rect1.Height - 1 - i)*(color1.R-color2.R)/(rect1.Height-1);
-				n = color2.G + (rect1.Height - 1 - i)*(color1.G-color2.G)/(rect1.Height-1);
-				o = color2.B + (rect1.Height - 1 - i)*(color1.B-color2.B)/(rect1.Height-1);
-				pen1.Color = Color.FromArgb(255, m, n, o);
+				r1 = color2.R + (rect1.Height - 1 - i)*(color1.R-color2.R)/(rect1.Height-1);
+				g1 = color2.G + (rect1.Height - 1 - i)*(color1.G-color2.G)/(rect1.Height-1);
+				b1 = color2.B + (rect1.Height - 1 - i)*(color1.B-color2.B)/(rect1.Height-1);
+				pen1.Color = Color.FromArgb(255, r1, g1, b1);
 				g_.DrawLine(pen1, rect1.Left, rect1.Top + i, rect1.Right-1, rect1.Top + i);
 			}
 		}
@@ -158,7 +157,7 @@ namespace CalWidget
 		private int FontWidth(Font font1, string text, int width)
 		{
 			int widthReal = width + font1.Height * 2;
-			if (widthReal < 0) widthReal = (int)Math.Abs(widthReal);
+			if (widthReal < 0) widthReal = Math.Abs(widthReal);
 			Bitmap bmp = new Bitmap(widthReal, font1.Height);
 			Graphics g = Graphics.FromImage(bmp);
 			g.Clear(Color.White);
@@ -362,11 +361,9 @@ namespace CalWidget
 			if (cc == null) return;
 			DateTime dt1;
 			DateTime dt2;
-			CalendarStyle cs = style;
-			
 			// Steps back at most 6 days to reach Monday for a 5-day week, or firstDayOfWeek
 			// otherwise (0 is Sunday). If no day matches, the start ends up 6 days back.
-			if (cs == CalendarStyle.Week) { // Start and End Dates of the week
+			if (style == CalendarStyle.Week) { // Start and End Dates of the week
 				int i;
 				DateTime dt = cc.Date;
 				dt1 = dt.AddDays(0);
