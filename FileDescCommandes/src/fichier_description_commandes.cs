@@ -158,12 +158,10 @@ namespace FileDescCommandes
 
 			// Commande de type 0
 			Regex rxValeursType0 = new Regex(@"^[0-9A-F]{4}$");
-			Regex rxValeursInputs = new Regex(@"^[0-9A-F]{4};[0-9A-F]{4}");
 			// Commande de type 3
 			Regex rxCommandesType3 = new Regex(@"^CMD03[0-9]{2}$"); // 03xx
 			// Commande de type 4 
 			Regex rxCommandesType4 = new Regex(@"^CMD04[0-9]{2}$"); //04xx
-			Regex rxDeuxPoints = new Regex(@";");
 
 			// Reperoire
 			if (strCommande == "rep")
@@ -230,7 +228,6 @@ namespace FileDescCommandes
 				nomFichier = Path.GetFileName(f);
 				if (rx.IsMatch(nomFichier))
 				{
-					splittedS = new string[2];
 					splittedS = splitLib.Split(nomFichier);
 					addHash(splittedS[0], f);
 				}
@@ -249,7 +246,6 @@ namespace FileDescCommandes
 		public static bool ListeCommandes(string nomMateriel)
 		{
 			string nomFichier;
-			Hashtable listeCmdType = new Hashtable();
 
 			nomFichier = GetFichierMateriel(nomMateriel);
 
