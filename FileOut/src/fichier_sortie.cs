@@ -26,7 +26,7 @@ namespace FileOut
 		/// written. With n day types and m actions the file is 75264 + n*(2880+192) + m*130 bytes,
 		/// so n=3, m=10 gives 86780.
 		/// </summary>
-		private static byte[] header = new byte[1000000];
+		private static byte[] tamponFichier = new byte[1000000];
 		
 		/*
 		 * Description de l'entête du fichier 
@@ -233,14 +233,11 @@ namespace FileOut
 
         public static bool EnregistrerProjet(bool Confirmer)
         {
-            bool oui=false;
-
-            oui = true; //par défaut on confirme l'enregistrement
+            bool oui = true; //par défaut on confirme l'enregistrement
 
             if (Confirmer)
             {
-                DialogResult rep = DialogResult.None;
-                rep = MessageBox.Show(cs_langue.GetString("question_eng_projet"), me.GetHeader2("nom_projet"), MessageBoxButtons.YesNoCancel);
+                DialogResult rep = MessageBox.Show(cs_langue.GetString("question_eng_projet"), me.GetHeader2("nom_projet"), MessageBoxButtons.YesNoCancel);
                 if (rep == DialogResult.No) { oui = false; }
                 else if (rep == DialogResult.Cancel)
                 {
@@ -268,7 +265,7 @@ namespace FileOut
             return Enregistrer();
         }
         /// <summary>
-        /// Writes the whole project into the header buffer, then to disk in one call. Returns false
+        /// Writes the whole project into tamponFichier, then to disk in one call. Returns false
         /// if the dialog or the overwrite prompt is declined, or the file cannot be created.
         /// </summary>
         private static bool Enregistrer()
@@ -346,19 +343,19 @@ namespace FileOut
             // order below both rely on it matching list order.
             foreach (journee_type j in col_journees_type)
             {
-                j.position_fichier = (i);
+                j.position_fichier = i;
                 i++;
             }
                          
             int posFichier = 2048; //on se positionne au niveau des 2048 octets 
-            DateTime dParcoursSupaCourt = new DateTime(2000,1,1,0,0,0); //on commence le parcours des journées par le 1er janvier 2000.
+            DateTime jourCourant = new DateTime(2000,1,1,0,0,0); //on commence le parcours des journées par le 1er janvier 2000.
             // Each year uses 366 slots of 2 bytes, i.e. 732 bytes. 100 years take 73200 bytes and
             // end at 2048+73200 = 75248.
             for (int x = 0; x < 36600;x++)
             {
                 // A day with no day type is written as FF FF, which the loader reads as 0xFFFF and
                 // skips.
-                int iQuelleJT = QuelleJourneeType(dParcoursSupaCourt) ;
+                int iQuelleJT = QuelleJourneeType(jourCourant) ;
                 if (iQuelleJT >= 0)
                 {
                     IntToByte(posFichier, iQuelleJT, 2);
@@ -372,14 +369,14 @@ namespace FileOut
 
                 // In a non-leap year a blank slot follows 31 December, so every year starts at a
                 // fixed offset. 2001 starts at 2048+732.
-                if (dParcoursSupaCourt.Month ==12 && dParcoursSupaCourt.Day == 31 && !DateTime.IsLeapYear(dParcoursSupaCourt.Year))
+                if (jourCourant.Month ==12 && jourCourant.Day == 31 && !DateTime.IsLeapYear(jourCourant.Year))
                 {
                     AjoutArray(posFichier, 2, ""); //ici on s'occupe du cas où le jour n'est pas
                     
                     posFichier = posFichier + 2;
                 }
 
-                dParcoursSupaCourt = dParcoursSupaCourt.Add(new TimeSpan(1, 0, 0, 0));
+                jourCourant = jourCourant.Add(new TimeSpan(1, 0, 0, 0));
             }
             // 75264 = 588*128. The per-minute sections start there, and the loader hard-codes this
             // offset.
@@ -431,7 +428,7 @@ namespace FileOut
             {
                 if (ac.nom != null)
                 {
-                    AjoutHexa(posFichier, 2, ac.nom.ToString());
+                    AjoutHexa(posFichier, 2, ac.nom);
                     posFichier = posFichier + 2;
                 }
                 else
@@ -441,7 +438,7 @@ namespace FileOut
                 }
                 if (ac.commentaires != null)
                 {
-                    AjoutArray(posFichier, 128, ac.commentaires.ToString());
+                    AjoutArray(posFichier, 128, ac.commentaires);
                     posFichier = posFichier + 128;
                 }
                 else 
@@ -456,7 +453,7 @@ namespace FileOut
             // earlier, larger save.
             for(int b=0;b<tbWrite.Length;b++)
             {
-                tbWrite[b] = header[b];
+                tbWrite[b] = tamponFichier[b];
             } 
             // The file is created only now, so a fault while the buffer is assembled leaves the
             // previous file whole.
@@ -506,9 +503,8 @@ namespace FileOut
         //on ajoute au fichier un array typé string
         private static void AjoutArray(int pos,int taille,string chaine)
         {
-            byte[] zTampon = new byte[0];
-            zTampon = StringToByte(chaine,taille);
-            zTampon.CopyTo(header,pos);
+            byte[] zTampon = StringToByte(chaine,taille);
+            zTampon.CopyTo(tamponFichier,pos);
             return;
         }
 
@@ -534,7 +530,7 @@ namespace FileOut
                 zTampon[1] = System.Convert.ToByte(p1);
                 zTampon[0] = System.Convert.ToByte(p2);
             }
-           zTampon.CopyTo(header,pos);
+           zTampon.CopyTo(tamponFichier,pos);
         }
 
        //on ajoute au fichier un élément typé integer
@@ -548,7 +544,7 @@ namespace FileOut
             {
                 zTampon[i] = cle[i];
             }
-            zTampon.CopyTo(header, pos);
+            zTampon.CopyTo(tamponFichier, pos);
         }
 
 		/*
@@ -570,8 +566,7 @@ namespace FileOut
             {
                 // Only the first taille bytes are copied. Multibyte text is not an issue because
                 // code page 1252 uses one byte per character.
-                byte[] tbstring = new byte[chaine.Length - 1];
-                tbstring = Encoding.GetEncoding(1252).GetBytes(chaine);
+                byte[] tbstring = Encoding.GetEncoding(1252).GetBytes(chaine);
                 int longueur = Math.Min(tbstring.Length, taille);
                 Array.Copy(tbstring, tampon, longueur);
                 for (int i = longueur; i < taille; i++)
@@ -592,9 +587,7 @@ namespace FileOut
             // on doit parcourir l'agenda courant (les Calcellules).
             // on parcourt pour ce faire les tâches de l'agenda contenues dans CalList
             
-            CalData cd = new CalData();
-
-            cd = CurrentAgenda();
+            CalData cd = CurrentAgenda();
 
             if (cd == null) { return -1; }
             foreach (CalTask ct in cd.DataList)
@@ -621,9 +614,7 @@ namespace FileOut
             // on doit parcourir l'agenda courant (les Calcellules).
             // on parcourt pour ce faire les tâches de l'agenda contenues dans CalList
 
-            CalData cd = new CalData();
-
-            cd = CurrentAgenda();
+            CalData cd = CurrentAgenda();
 
             journee_type jt = null;
 
@@ -655,9 +646,7 @@ namespace FileOut
             // on doit parcourir l'agenda courant (les Calcellules).
             // on parcourt pour ce faire les tâches de l'agenda contenues dans CalList
 
-            CalData cd = new CalData();
-
-            cd = CurrentAgenda();
+            CalData cd = CurrentAgenda();
 
             if (cd == null) { return ""; }
 
@@ -705,8 +694,7 @@ namespace FileOut
          */
         public static bool AjouterJourneeType(journee_type JT)
         {
-            journee_type j = new journee_type();
-            j = TrouverJournee(JT.idJour);
+            journee_type j = TrouverJournee(JT.idJour);
             
 
             if (j == null)
@@ -827,8 +815,7 @@ namespace FileOut
                     j.couleur = fJT.couleur;
                     j.nom = fJT.nom;
 
-                    CalData cd = new CalData();
-                    cd = CurrentAgenda();
+                    CalData cd = CurrentAgenda();
                     
                     if (cd == null)
                         return;
@@ -975,8 +962,7 @@ namespace FileOut
 
 
             //Avant toute chose, il nous faut nettoyer l'agenda en cours
-            CalData cd = new CalData();
-            cd = CurrentAgenda();
+            CalData cd = CurrentAgenda();
             // The current agenda and both lists are emptied before reading, so a file rejected
             // below still leaves an empty project.
             if (cd != null)
@@ -986,10 +972,10 @@ namespace FileOut
             col_actions.Clear();
                         
             //on lit le header contenant le nom du matériel
-            string header = ConvertByteToString(lecturefichierBinaire.ReadBytes(128));
+            string materiel = ConvertByteToString(lecturefichierBinaire.ReadBytes(128));
             // The first 128 bytes name the hardware. Loading stops unless its command description
             // can be loaded.
-            if (!fichier_description_commandes.ListeCommandes(header))
+            if (!fichier_description_commandes.ListeCommandes(materiel))
             {
                 MessageBox.Show(cs_langue.GetString("aucun_fichier_materiel"), cs_langue.GetString("erreur"));
                 lecturefichierBinaire.Close();
@@ -997,7 +983,7 @@ namespace FileOut
                 return false;
             }
 
-            AjouterHeader("materiel",header);
+            AjouterHeader("materiel",materiel);
             AjouterHeader("nom_projet",ConvertByteToString(lecturefichierBinaire.ReadBytes(128)));
             AjouterHeader("auteur",ConvertByteToString(lecturefichierBinaire.ReadBytes(128)));
             AjouterHeader("date",ConvertByteToString(lecturefichierBinaire.ReadBytes(32)));
@@ -1042,7 +1028,7 @@ namespace FileOut
                     c = Color.Black;
                 }
                 j.couleur = c;
-                j.position_fichier = (tt);
+                j.position_fichier = tt;
                 j.idJour = dAMemoriser;
                 col_journees_type.Add(j);
 
@@ -1063,10 +1049,9 @@ namespace FileOut
                 action act = new action();
                 act.nom = ConvertHexaToString(lecturefichierBinaire.ReadBytes(2));
                 act.commentaires = ConvertByteToString(lecturefichierBinaire.ReadBytes(128));
-                Hashtable htInfosAction = new Hashtable();
                 // The command and legend come from the hardware description, not from the file.
                 // Only the code and comment are stored.
-                htInfosAction = fichier_description_commandes.RecupInfosAction(act.nom);
+                Hashtable htInfosAction = fichier_description_commandes.RecupInfosAction(act.nom);
 
                 if (htInfosAction["commande"] != null)
                 { 
@@ -1096,8 +1081,7 @@ namespace FileOut
                 {
                     // The end is 23h59m59s after the start, the last second of the same day.
                     DateTime date_fin = jourCourant.Add(new TimeSpan(23, 59, 59));
-                    journee_type jt = new journee_type();
-                    jt = TrouverJourneeParId(valJour);
+                    journee_type jt = TrouverJourneeParId(valJour);
                     if (jt != null)
                     {
                        
@@ -1141,16 +1125,12 @@ namespace FileOut
                     string nomAction = ConvertHexaToString(lecturefichierBinaire.ReadBytes(2));
                     if (nomAction != null && nomAction != "")
                     {
-                        action actionTempo = new action();
-                        actionTempo = TrouverAction(nomAction);
+                        action actionTempo = TrouverAction(nomAction);
                         if (actionTempo != null)
                         {
-                            System.DateTime dFinAction;
-                            dFinAction = new DateTime();
-                            dFinAction = dMemorisation.Add(new TimeSpan(0, 1, 0));
+                            System.DateTime dFinAction = dMemorisation.Add(new TimeSpan(0, 1, 0));
 
-                            fichier_description_commandes.CouleurType color = new fichier_description_commandes.CouleurType();
-                            color = fichier_description_commandes.GetCouleursType(nomAction);   
+                            fichier_description_commandes.CouleurType color = fichier_description_commandes.GetCouleursType(nomAction);   
                             
                             CalTask cTask = new CalTask();
                             cTask.Start = dMemorisation;
@@ -1194,7 +1174,7 @@ namespace FileOut
             int nombre_elements = 0;
             foreach (byte element in tableau)
             {
-                if (Convert.ToInt32(element) != 0xff)
+                if (element != 0xff)
                 {
                     nombre_elements++;
                 }
@@ -1216,7 +1196,7 @@ namespace FileOut
             }
             if (tableau.Length == 1) //si on a pas 2 octets...
             {
-                return Convert.ToByte(tableau[0]);
+                return tableau[0];
             }
             return BitConverter.ToUInt16(tableau, 0);
             
@@ -1233,7 +1213,7 @@ namespace FileOut
             string chaine = "";
             foreach (byte element in tableau)
             {
-                if (Convert.ToInt32(element) != 0xff)
+                if (element != 0xff)
                 {
                     chaine = element.ToString("X2") + chaine;
                 }
