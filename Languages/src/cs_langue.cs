@@ -109,7 +109,7 @@ namespace Languages
             List<string> liste_file = new List<string>();
             //Récupération des fichiers de langues
             //on génère pour récupérer les noms de fichiers dans le dossier /Language/
-            foreach (string file_path in Directory.GetFiles((Application.StartupPath + "\\Language")))
+            foreach (string file_path in Directory.GetFiles(Application.StartupPath + "\\Language"))
             {
                 
                 //on récupère juste le nom de fichier
@@ -118,8 +118,7 @@ namespace Languages
                 if (reg.IsMatch(filename))
                 {
                     //on coupe en 2 pour récupérer uniquement la langue placée avant
-                    string[] coupe_filename = new string[2];
-                    coupe_filename = decoupe.Split(filename);
+                    string[] coupe_filename = decoupe.Split(filename);
                     //si on a le bon nom de langue, on stocke le nom du fichier dans un tableau
                     if (coupe_filename[0] == langue)
                         liste_file.Add(file_path);
@@ -189,9 +188,9 @@ namespace Languages
 
             }
             //on catche les erreurs dues à la gestion de fichier
-            catch (Exception Msg)
+            catch (Exception ex)
             {
-                MessageBox.Show(Msg.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -204,7 +203,7 @@ namespace Languages
             List<string> liste_langues = new List<string>();
             //Récupération des fichiers de langues
             //on génère pour récupérer les noms de fichiers dans le dossier /Language/
-            foreach (string file_path in Directory.GetFiles((Application.StartupPath + "\\Language")))
+            foreach (string file_path in Directory.GetFiles(Application.StartupPath + "\\Language"))
             {
 
                 //on récupère juste le nom de fichier
@@ -213,8 +212,7 @@ namespace Languages
                 if (reg.IsMatch(filename))
                 {
                     //on coupe en 2 pour récupérer uniquement la langue placée avant
-                    string[] coupe_filename = new string[2];
-                    coupe_filename = decoupe.Split(filename);
+                    string[] coupe_filename = decoupe.Split(filename);
                     //si on n'a pas encore ce nom de langue, on le stocke dans la liste
                     if (!liste_langues.Contains(coupe_filename[0]))
                         liste_langues.Add(coupe_filename[0]);
