@@ -112,7 +112,6 @@ namespace MonoCalendar.ListView
 		private void Paint2()
 		{
 			Graphics g;
-			IntPtr parent;
 
 			// A stale bitmap means the size changed since the last render, so render first;
 			// Repaint2 then calls back here once the sizes match.
@@ -125,10 +124,7 @@ namespace MonoCalendar.ListView
 				return;
 			else
 			{
-				parent = new IntPtr();
-				parent = Handle;
-
-				g = Graphics.FromHwnd(parent);
+				g = Graphics.FromHwnd(Handle);
 				// The scroll offset is in whole rows: with heightItem 17 and scrollValue 3 the
 				// image is drawn 51 pixels up.
 				g.DrawImage(_offBmp, 0, -(scrollValue * heightItem));

@@ -69,7 +69,6 @@ namespace MonoCalendar.ListView
 		private void Paint2()
 		{
 			Graphics g;
-			IntPtr parent;
 
 			if ((_offBmp == null) ||(_offBmp.Height != this.ClientRectangle.Height) ||(_offBmp.Width != this.ClientRectangle.Width))
 			{
@@ -80,10 +79,7 @@ namespace MonoCalendar.ListView
 				return;
 			else
 			{
-				parent = new IntPtr();
-				parent = Handle;
-
-				g = Graphics.FromHwnd(parent);
+				g = Graphics.FromHwnd(Handle);
 				g.DrawImage(_offBmp, 0, 0);
 				g.Dispose( );
 			}
