@@ -33,7 +33,7 @@ namespace MonoCalendar.MonthCalendar
         private DateTime firstDateStyle;
         private DateTime lastDateStyle;
         private DateTime date;
-        private DateTime dt_droppred;
+        private DateTime dt_dropped;
         private bool jt_drop = false;
         private int visibleHeight;
         private int oldHeight;
@@ -63,7 +63,7 @@ namespace MonoCalendar.MonthCalendar
             DateTimeFormatInfo dtfi = new DateTimeFormatInfo();
             // A newly constructed DateTimeFormatInfo is culture-invariant, so the week starts on
             // Sunday until FirstDayOfWeek is set.
-            firstDayOfWeek = ((uint)dtfi.FirstDayOfWeek);
+            firstDayOfWeek = (uint)dtfi.FirstDayOfWeek;
 
             buttonMore = new Button();
             buttonToday = new Button();
@@ -142,7 +142,7 @@ namespace MonoCalendar.MonthCalendar
         /// <summary>
         /// Hit-tests one month block using the same offsets as PaintMonth: 15 for the title, 19 for
         /// the day letters, 18 per week row and 26 after the block. On a hit it sets Date and
-        /// dt_droppred, raises DateChanged and returns -1. Otherwise it returns the block height so
+        /// dt_dropped, raises DateChanged and returns -1. Otherwise it returns the block height so
         /// the caller can step to the next month. If the offsets drift from PaintMonth, clicks land
         /// on the wrong day.
         /// </summary>
@@ -195,10 +195,10 @@ namespace MonoCalendar.MonthCalendar
                 // Y
                 if (iTop <= mouseY && iTop + 18 >= mouseY && xl <= mouseX && xr >= mouseX)
                 {
-                    // Date must be set before dt_droppred is read by OnJourneeTypeAJout in the
+                    // Date must be set before dt_dropped is read by OnJourneeTypeAJout in the
                     // drop handler, because the drop reuses this hit-test to find the day.
                     Date = dated;
-                    this.dt_droppred = dated;
+                    this.dt_dropped = dated;
                     OnDateChanged();
                     return -1;
                 }
@@ -246,13 +246,11 @@ namespace MonoCalendar.MonthCalendar
 
         private void MonthCalendarDrop(object sender, DragEventArgs e)
         {
-            Point pos = new Point();
-            pos = PointToClient(new Point(e.X, e.Y));
+            Point pos = PointToClient(new Point(e.X, e.Y));
 
             if (e.Data.GetDataPresent(typeof(Hashtable)))
             {
-                Hashtable ht = new Hashtable();
-                ht = (Hashtable)e.Data.GetData(typeof(Hashtable));
+                Hashtable ht = (Hashtable)e.Data.GetData(typeof(Hashtable));
                 int currentY = 23;
                 DateTime currentDate = firstDate;
 
@@ -311,11 +309,9 @@ namespace MonoCalendar.MonthCalendar
             {
                 return;
             }
-            IntPtr g = new IntPtr();
-            g = this.Handle;
-            Graphics g2 = Graphics.FromHwnd(g);
-            g2.DrawImage(_offBmp, 0, 0);
-            g2.Dispose();
+            Graphics g = Graphics.FromHwnd(this.Handle);
+            g.DrawImage(_offBmp, 0, 0);
+            g.Dispose();
         }
 
         public void UpdateCalendar()
@@ -491,11 +487,9 @@ namespace MonoCalendar.MonthCalendar
                 }
 
                 // Activities
-                journee_type unJT;
-                unJT = null;
                 // A day with an assigned day type is drawn in that type's colour with white text.
                 // This overrides both the range and today colouring.
-                unJT = fichier_sortie.GetJourneeType(d);
+                journee_type unJT = fichier_sortie.GetJourneeType(d);
 
 
                 if (unJT != null)
@@ -537,10 +531,10 @@ namespace MonoCalendar.MonthCalendar
             int currentY = 23;
             int oldvisibleHeight = 0, newVisibleHeight = 173;
             DateTime currentDate = firstDate;
-            int months = 0, ikao = 0;
+            int months = 0, lastMonthY = 0;
             // Months are painted until the next top edge passes the client height, so the last
             // month painted is always cut off. MonthsViewed is set to months - 1 to count only the
-            // months before it. When not sizing, the space from ikao down is filled white, which
+            // months before it. When not sizing, the space from lastMonthY down is filled white, which
             // erases the cut-off month.
             while (currentY <= ClientRectangle.Height)
             {
@@ -549,16 +543,16 @@ namespace MonoCalendar.MonthCalendar
                 // Height needed to show this many whole months: 173 for the first and 132 for each
                 // further one. For example, 2 months gives 305 and 3 gives 437.
                 newVisibleHeight = (months - 1) * 132 + 150 + 23;
-                ikao = currentY;
+                lastMonthY = currentY;
                 currentY += PaintMonth(g, currentDate, currentY);
                 currentDate = currentDate.AddMonths(1);
             }
 
             // Fill enpty space
-            if (ikao != 0 && !sizing)
+            if (lastMonthY != 0 && !sizing)
             {
                 sb1.Color = Color.FromArgb(255, 255, 255, 255);
-                g.FillRectangle(sb1, 0, ikao, ClientRectangle.Width, ClientRectangle.Height - ikao);
+                g.FillRectangle(sb1, 0, lastMonthY, ClientRectangle.Width, ClientRectangle.Height - lastMonthY);
             }
 
             oldHeight = visibleHeight;
@@ -640,7 +634,7 @@ namespace MonoCalendar.MonthCalendar
         {
             if (JourneeTypeAjout != null)
             {
-                AddJTEventArgs myArg = new AddJTEventArgs(strNom, cCouleur, dt_droppred, Id);
+                AddJTEventArgs myArg = new AddJTEventArgs(strNom, cCouleur, dt_dropped, Id);
                 JourneeTypeAjout(this, myArg);
             }
         }
@@ -879,11 +873,9 @@ namespace MonoCalendar.MonthCalendar
             {
                 return;
             }
-            IntPtr g = new IntPtr();
-            g = this.Handle;
-            Graphics g2 = Graphics.FromHwnd(g);
-            g2.DrawImage(_offBmp, 0, 0);
-            g2.Dispose();
+            Graphics g = Graphics.FromHwnd(this.Handle);
+            g.DrawImage(_offBmp, 0, 0);
+            g.Dispose();
         }
         private void DrawFillVGradient(Graphics g_, Rectangle rect1, Color color1, Color color2)
         {
